@@ -224,9 +224,9 @@ namespace AlveZo
 
 			// check if the file is valid (or loaded at all) and if it is a copy
 			var licenseState = m_licensing.LicenseState;
-			if (licenseState == cAlveZoSigXML.ValidationResult.FileValid && m_licensing.IsLicenseACopy())
+			if (licenseState == cAlveZoSigXML.ValidationResult.LicValid && m_licensing.IsLicenseACopy())
 			{
-				licenseState = cAlveZoSigXML.ValidationResult.FileNotValid;
+				licenseState = cAlveZoSigXML.ValidationResult.LicUsernameDiffers;
 			}
 
 			
@@ -235,7 +235,7 @@ namespace AlveZo
             curLicenseDesc = "File " + m_licensing.LicenseFileName + Environment.NewLine;
 			switch (licenseState)
 			{
-			    case cAlveZoSigXML.ValidationResult.FileValid:
+			    case cAlveZoSigXML.ValidationResult.LicValid:
 				    // Floating licenses also show the server.
 				    if (m_licensing.IsFloating())
                         curLicenseDesc += "Expiration: " + m_licensing.Expiration.ToString("yyyy-MM-dd") + Environment.NewLine +
@@ -249,25 +249,25 @@ namespace AlveZo
                                           "Registered to: " + m_licensing.UserName + Environment.NewLine +
                                           "Computer: " + m_licensing.ComputerName + Environment.NewLine;
                     break;
-				case cAlveZoSigXML.ValidationResult.FileNotValidSignature:
+				case cAlveZoSigXML.ValidationResult.LicNotValid:
                     curLicenseDesc += "License contains a invalid signature! Please request a new license.";
 					break;
-                case cAlveZoSigXML.ValidationResult.FileNotValidException:
+                case cAlveZoSigXML.ValidationResult.LicPublicKeyNotLoaded:
                     curLicenseDesc += "ERROR: could not import public key.";
                     break;
-                case cAlveZoSigXML.ValidationResult.FileNotValidNoSignature:
+                case cAlveZoSigXML.ValidationResult.LicNoSignatureFound:
                     curLicenseDesc += "License contains no signature! Please request a new license.";
                     break;
-                case cAlveZoSigXML.ValidationResult.FileNotLoaded:
+                case cAlveZoSigXML.ValidationResult.LicFileCouldNotBeLoaded:
                     curLicenseDesc += "The license file could not be loaded.";
                     break;
-				case cAlveZoSigXML.ValidationResult.FileExpired:
+				case cAlveZoSigXML.ValidationResult.LicExpired:
                     curLicenseDesc += "Your license expired on " + m_licensing.Expiration.ToString("yyyy-MM-dd") + ". Please request a new license.";
 					break;
-                case cAlveZoSigXML.ValidationResult.FileExpiredButStillValid:
+                case cAlveZoSigXML.ValidationResult.LicTimestampDiffers:
                     curLicenseDesc += "Your license has expired. Please request a new license.";
                     break;
-				case cAlveZoSigXML.ValidationResult.FileNotValid:
+				case cAlveZoSigXML.ValidationResult.LicUsernameDiffers:
 					curLicenseDesc += "Your license is not valid. Please request a new license.";
 					break;
                 default:
@@ -465,7 +465,7 @@ namespace AlveZo
                     RegistryKey rkHKCU = Registry.CurrentUser;
                     // CreateSubKey opens the key or creates it when absent, so rk is not null
                     // here.
-                    RegistryKey rk = rkHKCU.CreateSubKey(@"SOFTWARE\" + m_companyName + @"\VELRANEX License");
+                    RegistryKey rk = rkHKCU.CreateSubKey(@"SOFTWARE\" + m_oldCompanyName + @"\VELRANEX License");
 
                     string licenseFile = (string)rk.GetValue("File");
                     xmlDoc.Load(licenseFile);
@@ -610,14 +610,15 @@ namespace AlveZo
 
         private void CheckIn()
         {
-            // Check-in removes license.xml from the current company folder, falling back to the
-            // old company folder. FileInfo.Delete does not throw when the file is absent.
-            string xmlFile = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\" + m_companyName + @"\license.xml";
+            // Check-in removes the checked-out license.xml from the maximatecc folder, falling back
+            // to the CrossControl folder, as the library does. FileInfo.Delete does not throw when
+            // the file is absent.
+            string xmlFile = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\maximatecc\license.xml";
 
             // make sure old file exists
             if (!File.Exists(xmlFile))
             {
-                xmlFile = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\" + m_oldCompanyName + @"\license.xml";
+                xmlFile = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\CrossControl\license.xml";
             }
 
 

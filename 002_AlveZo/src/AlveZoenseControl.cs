@@ -10,6 +10,8 @@ namespace AlveZo
 
     public partial class AlveZoenseControl : IManagedInterface
     {
+        private cAlveZoSigXML Lic = new cAlveZoSigXML();
+
         public AlveZoenseControl()
         {
         }

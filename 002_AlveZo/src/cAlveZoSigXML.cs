@@ -117,6 +117,12 @@ namespace AlveZo
             set { requestfilename = value; }
         }
 
+        private const string licenseRequestEmail = "license.request@example.com";
+        public string LicenseRequestEmail
+        {
+            get { return licenseRequestEmail; }
+        }
+
         private Semaphore licenseCheckOutSemaphore = null;
         private string fileCreationTimestamp = null;
         public string FileCreationTimestamp
@@ -199,14 +205,17 @@ namespace AlveZo
             return true;
         }
 
-        private bool loadxmlfile(string filename) 
+        private bool loadxmlfile(string filename, bool isXmlText = false) 
         {
             bool retVal = true;
             try
             {
                 xmldoc = new XmlDocument();
                 xmldoc.XmlResolver = null;
-                xmldoc.Load(filename);
+                if (isXmlText)
+                    xmldoc.LoadXml(filename);
+                else
+                    xmldoc.Load(filename);
                 computername = xmldoc.GetElementsByTagName("computerName")[0].InnerText;
                 computerSID = xmldoc.GetElementsByTagName("computerSID")[0].InnerText;
                 username = xmldoc.GetElementsByTagName("userName")[0].InnerText;
@@ -289,8 +298,8 @@ namespace AlveZo
                             {
 
                                 // look in parent dir of application
-                                path = path.Substring(0, path.LastIndexOf("\\"));
-                                path = path.Substring(0, path.LastIndexOf("\\") + 1);
+                                path = path.Substring(0, path.LastIndexOf(Path.DirectorySeparatorChar));
+                                path = path.Substring(0, path.LastIndexOf(Path.DirectorySeparatorChar) + 1);
                                 if (!(File.Exists(path + filename)))
                                 {
                                     // look in system dir
@@ -897,6 +906,13 @@ namespace AlveZo
             if (requestfilename.Length == 0)
                 return false;
             return loadxmlfile(requestfilename);
+        }
+
+        public string LoadRequestFileString(string xml)
+        {
+            if (!loadxmlfile(xml, true))
+                return "";
+            return xmldoc.OuterXml;
         }
 
         public void SaveSignLicenseFile()

@@ -51,9 +51,12 @@ namespace TCSimIo
             System.Collections.Generic.List<int> sizes = new System.Collections.Generic.List<int>();
             for (int i = 0; i < numOfPorts; i++)
             {
-                // Handles from IoConnect start at 0, and the same int is passed here as the port
-                // index to IoGetInfo.
-                sizes.Add(simIo.IoGetSizeInfo (handles[i]));
+                // Handles from IoConnect are not port indexes: IoGetInfo takes the index of the
+                // port with the selected name.
+                int index = 0;
+                while (simIo.IoGetNameInfo (index) != ioPortSel[i])
+                    index++;
+                sizes.Add(simIo.IoGetSizeInfo (index));
             }
             return sizes;
         }
