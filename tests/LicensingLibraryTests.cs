@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Security.Cryptography;
 using System.Security.Cryptography.Xml;
 using System.Xml;
@@ -149,7 +148,7 @@ namespace Tests
         }
 
         [Fact]
-        public void FloatingServerStandInRefusesCheckOutAndCheckIn()
+        public void FloatingRequestsGetTheServersDecryptedReply()
         {
             StartStandIn();
             string uri = "http://127.0.0.1:" + StandInPort + "/";
