@@ -46,7 +46,7 @@ namespace TCSimIo
 
         
         //Skapar en lista med alla IO som har sökta namn och sätter in i lista med storlek som redan finns.
-        private System.Collections.Generic.List<int> IoGetSizeInfo(System.Collections.Generic.List<int> handles)
+        private System.Collections.Generic.List<int> IoGetSizeInfo()
         {
             System.Collections.Generic.List<int> sizes = new System.Collections.Generic.List<int>();
             for (int i = 0; i < numOfPorts; i++)
@@ -87,7 +87,7 @@ namespace TCSimIo
             {
                 
                 System.Collections.Generic.List<int> handle = IoConnect();
-                System.Collections.Generic.List<int> size = IoGetSizeInfo(handle);
+                System.Collections.Generic.List<int> size = IoGetSizeInfo();
                 System.Collections.Generic.List<byte[]> value = IoReadSpecSize(handle, size);
                 // TickCount is in milliseconds. The Time column is measured from this moment, for
                 // example 1500 ms after start.
