@@ -49,8 +49,6 @@ namespace Tests
         [Fact]
         public void SigningUsesTheMachinesAlveZoKey()
         {
-            CspParameters parameters = new CspParameters(1) { Flags = CspProviderFlags.UseMachineKeyStore, KeyContainerName = "AlveZo", KeyNumber = (int)KeyNumber.Signature };
-            RSACryptoServiceProvider key = new RSACryptoServiceProvider(parameters);
             string file = Path.GetTempFileName();
             cAlveZoSigXML lic = new cAlveZoSigXML { LicenseFileName = file, ComputerName = "pc1", ComputerSID = "S-1-5-21-7",
                 UserName = "jane", CompanyName = "Acme", Expiration = new DateTime(2027, 3, 1), Type = "User" };
@@ -60,6 +58,9 @@ namespace Tests
             fromFile.Load(file);
             XmlDocument fromString = new XmlDocument();
             fromString.LoadXml(lic.SignXMLString(License("pc2")));
+            // Opened only after the library has signed: Mono makes the container's key on first use.
+            CspParameters parameters = new CspParameters(1) { Flags = CspProviderFlags.UseMachineKeyStore, KeyContainerName = "AlveZo", KeyNumber = (int)KeyNumber.Signature };
+            RSACryptoServiceProvider key = new RSACryptoServiceProvider(parameters);
             foreach (XmlDocument doc in new[] { fromFile, fromString })
             {
                 SignedXml signed = new SignedXml(doc);
