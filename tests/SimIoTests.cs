@@ -86,11 +86,14 @@ namespace Tests
                 simIo.IoWrite(simIo.IoConnect(name), name.Length);
             string file = Path.GetTempFileName();
 
-            simIo.IoLogIncl(file, "S4.Ge", new List<string> { "S4.Gear", "S4.Temp" });
-            Assert.Equal(new[] { Line("S4.Gear", 7), Line("S4.Temp", 7) }, File.ReadAllLines(file));
+            // Sim.Flag, at index 0, is a 1-byte port.
+            simIo.IoLogIncl(file, "S4.Ge", new List<string> { "Sim.Flag", "S4.Gear", "S4.Temp" });
+            Assert.Equal(new[] { Line("Sim.Flag", 0), Line("S4.Gear", 7), Line("S4.Temp", 7) }, File.ReadAllLines(file));
 
             simIo.IoLogExcl(file, "S4.", new List<string> { "S4.Gear" });
             Assert.Equal(new[] { Line("S4.Speed", 8), Line("S4.Temp", 7) }, File.ReadAllLines(file));
+            simIo.IoLogExcl(file, "Sim.", new List<string>());
+            Assert.Equal(new[] { Line("Sim.Flag", 0) }, File.ReadAllLines(file));
         }
 
         [Fact]
@@ -98,10 +101,11 @@ namespace Tests
         {
             int level = simIo.IoConnect("S5.Level");
             simIo.IoConnect("S5.Pressure");
+            simIo.IoWriteSpecSize(simIo.IoConnectSpecSize("S5.Valve", 2), new List<byte> { 1, 1 }, 2);
             simIo.IoWrite(level, 1);
             string file = Path.GetTempFileName();
 
-            simIo.IoStartTimeLog(file, new List<string> { "S5.Level", "S5.Pressure" }, true);
+            simIo.IoStartTimeLog(file, new List<string> { "S5.Level", "S5.Pressure", "S5.Valve" }, true);
             Thread.Sleep(200);
             simIo.IoWrite(level, 2);
             Thread.Sleep(200);
@@ -109,11 +113,12 @@ namespace Tests
             Thread.Sleep(200);
 
             string[] lines = File.ReadAllLines(file);
-            Assert.Equal(3, lines.Length);
+            Assert.Equal(4, lines.Length);
             Assert.Equal(" Name: " + "S5.Level".PadRight(32) + "Value: 1         Time: 0 ms", lines[0]);
             Assert.Equal(" Name: " + "S5.Pressure".PadRight(32) + "Value: 0         Time: 0 ms", lines[1]);
-            Assert.StartsWith(" Name: " + "S5.Level".PadRight(32) + "Value: 2         Time: ", lines[2]);
-            Assert.NotEqual("0 ms", lines[2].Substring(lines[2].LastIndexOf("Time: ") + 6));
+            Assert.Equal(" Name: " + "S5.Valve".PadRight(32) + "Value: 257       Time: 0 ms", lines[2]);
+            Assert.StartsWith(" Name: " + "S5.Level".PadRight(32) + "Value: 2         Time: ", lines[3]);
+            Assert.NotEqual("0 ms", lines[3].Substring(lines[3].LastIndexOf("Time: ") + 6));
         }
     }
 }

@@ -160,8 +160,10 @@ namespace AlveZo
             // plaintext is never longer than ciphertext.
             byte[] plainTextBytes = new byte[cipherTextBytes.Length * 2];
 
-            // Start decrypting.
-            System.Int32 decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
+            // Start decrypting. A read may return only part of the data, so read until the end.
+            System.Int32 decryptedByteCount = 0, readByteCount;
+            while ((readByteCount = cryptoStream.Read(plainTextBytes, decryptedByteCount, plainTextBytes.Length - decryptedByteCount)) > 0)
+                decryptedByteCount += readByteCount;
 
             // Close both streams.
             memoryStream.Close();

@@ -71,7 +71,10 @@ namespace TCSimIo
             
             for (int i = 0; i < numOfPorts; i++)
             {
-                valueList.Add(simIo.IoReadSpecSize (handle[i], size[i]));
+                // ToInt32 reads 4 bytes, so the value of a smaller port is padded with zeros.
+                byte[] ioValue = simIo.IoReadSpecSize (handle[i], size[i]);
+                System.Array.Resize(ref ioValue, System.Math.Max(size[i], 4));
+                valueList.Add(ioValue);
             }
             return valueList;
         }

@@ -338,10 +338,10 @@ namespace TCSimIo
                     // Every listed port gets a new connection of its reported size on each call.
                     // These connections are not stored in handleArr.
                     CrossControl.CCSimTech.IOHandle handle = simIoPort.IoConnect(ioInfoList[i].name, ioInfoList[i].size);
-                    byte[] ioRead = new byte[ioInfoList[i].size];
+                    byte[] ioRead = new byte[System.Math.Max(ioInfoList[i].size, DEFAULTLENGTH)];
                     simIoPort.IoRead(handle, ref ioRead, ioInfoList[i].size);
-                    // ToInt32 reads the first 4 bytes. A port smaller than 4 bytes throws
-                    // ArgumentException, and bytes beyond the fourth are not shown.
+                    // ToInt32 reads the first 4 bytes. A port smaller than 4 bytes fills only the
+                    // low bytes of the buffer, and bytes beyond the fourth are not shown.
                     sw.WriteLine(" Name: {0}Value: {1}",ioInfoList[i].name.PadRight(35), System.BitConverter.ToInt32(ioRead, 0));
                 }
                 sw.Close();
@@ -386,7 +386,7 @@ namespace TCSimIo
                 for (int i = 0; i < length; i++)
                 {
                     CrossControl.CCSimTech.IOHandle handle = simIoPort.IoConnect(ioInfoList[i].name, ioInfoList[i].size);
-                    byte[] ioRead = new byte[ioInfoList[i].size];
+                    byte[] ioRead = new byte[System.Math.Max(ioInfoList[i].size, DEFAULTLENGTH)];
                     simIoPort.IoRead(handle, ref ioRead, ioInfoList[i].size);
                     sw.WriteLine(" Name: {0}Value: {1}",ioInfoList[i].name.PadRight(35), System.BitConverter.ToInt32(ioRead, 0));
                 }
@@ -418,8 +418,10 @@ namespace TCSimIo
         //Skapar LogIo och startar loggnings tråd.
         public void IoStartTimeLog(string filePath, System.Collections.Generic.List<string> ioPortSel, bool logTime)
         {
-            // Each call creates a new LogIo, and IoStopTimeLog only affects the latest one. A
-            // logger started earlier keeps running.
+            // Each call creates a new LogIo. A logger started earlier is stopped first, as
+            // IoStopTimeLog only reaches the latest one.
+            if (logIo != null)
+                logIo.Log=false;
             logIo = new LogIo(ioPortSel, filePath, logTime);
             logIo.Log=true;
             // The thread runs until IoStopTimeLog clears the flag. The file is closed only when
