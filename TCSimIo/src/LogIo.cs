@@ -14,14 +14,14 @@ namespace TCSimIo
         private Microsoft.VisualBasic.Devices.Clock clock = new Microsoft.VisualBasic.Devices.Clock();
         
         
-        public LogIo(System.Collections.Generic.List<string> selList, string file, bool t)
+        public LogIo(System.Collections.Generic.List<string> selList, string file, bool logTime)
         {
             ioPortSel = selList;
             // The port count is fixed when the logger is created. Changing the list afterwards is
             // not reflected.
             numOfPorts = selList.Count;
             this.filePath = file;
-            this.logTime = t;
+            this.logTime = logTime;
         }
 
         
@@ -112,8 +112,8 @@ namespace TCSimIo
                     for (int i = 0; i < numOfPorts; i++)
                     {
                         // With timing on, the starting values are always logged at time 0.
-                        sw.WriteLine((" Name: {0}Value: {1}Time: {2} ms"), ioPortSel[i].PadRight(32), 
-                                     (System.BitConverter.ToInt32(value[i], 0).ToString()).PadRight(10), 0);
+                        sw.WriteLine(" Name: {0}Value: {1}Time: {2} ms", ioPortSel[i].PadRight(32), 
+                                     System.BitConverter.ToInt32(value[i], 0).ToString().PadRight(10), 0);
                     }
                 }
                 
@@ -139,13 +139,13 @@ namespace TCSimIo
                             value[i] = cmpListIo[i];
                             if (!logTime)
                             {
-                                sw.WriteLine((" Name: {0}Value: {1}"), ioPortSel[i].PadRight(32), 
+                                sw.WriteLine(" Name: {0}Value: {1}", ioPortSel[i].PadRight(32), 
                                              System.BitConverter.ToInt32(cmpListIo[i], 0));
                             }
                             else
                             {
-                                sw.WriteLine((" Name: {0}Value: {1}Time: {2} ms"), ioPortSel[i].PadRight(32), 
-                                                (System.BitConverter.ToInt32(cmpListIo[i], 0).ToString()).PadRight(10), 
+                                sw.WriteLine(" Name: {0}Value: {1}Time: {2} ms", ioPortSel[i].PadRight(32), 
+                                                System.BitConverter.ToInt32(cmpListIo[i], 0).ToString().PadRight(10), 
                                                 (present-past));
                             }
                         }

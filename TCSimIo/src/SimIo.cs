@@ -91,8 +91,7 @@ namespace TCSimIo
             this.ioInfo = new CrossControl.CCSimTech.IoInfo ();
         	simIoPort.IoGetInfo(index, ref ioInfo);
             
-            bool IoInUse = ioInfo.inUse;
-            return IoInUse;
+            return ioInfo.inUse;
         }
 
 
@@ -117,8 +116,7 @@ namespace TCSimIo
             this.ioInfo = new CrossControl.CCSimTech.IoInfo ();
             simIoPort.IoGetInfo(index, ref ioInfo);
             
-            string ioName = ioInfo.name;
-            return ioName;
+            return ioInfo.name;
 
         }
 
@@ -131,12 +129,10 @@ namespace TCSimIo
             System.Text.StringBuilder nameBuffer = new System.Text.StringBuilder((int)nameBufferLength);
 			int size = 0;
 			bool inUse = false;
-			string ioName;
 			
             simIoPort.IoGetInformation(index, nameBuffer, nameBufferLength, ref size, ref inUse); 
             
-            ioName = nameBuffer.ToString();
-            return ioName;
+            return nameBuffer.ToString();
         }
 
 
@@ -160,8 +156,7 @@ namespace TCSimIo
             this.ioInfo = new CrossControl.CCSimTech.IoInfo ();
             simIoPort.IoGetInfo(index, ref ioInfo);
             
-            int ioSize = ioInfo.size;
-            return ioSize;
+            return ioInfo.size;
         }
 
 
@@ -313,18 +308,18 @@ namespace TCSimIo
             // skipped.
             System.Collections.Generic.List<CrossControl.CCSimTech.IoInfo> resultList 
                 = new System.Collections.Generic.List<CrossControl.CCSimTech.IoInfo>();
-            foreach (CrossControl.CCSimTech.IoInfo var in ioInfoList)
+            foreach (CrossControl.CCSimTech.IoInfo ioPort in ioInfoList)
             {
-                if (var.name.Contains(nameId))
+                if (ioPort.name.Contains(nameId))
                 {
-                    resultList.Add(var);
+                    resultList.Add(ioPort);
                 }
                 
                 // Remove uses the struct's value equality and finds the entry just added. It does
                 // nothing when the entry was not added.
-                if (ioPortSel.Contains(var.name))
+                if (ioPortSel.Contains(ioPort.name))
                 {
-                    resultList.Remove(var);
+                    resultList.Remove(ioPort);
                 }
             }
             
@@ -363,17 +358,17 @@ namespace TCSimIo
             System.Collections.Generic.List<CrossControl.CCSimTech.IoInfo> ioInfoList = ListAllIoPorts();
 
             System.Collections.Generic.List<CrossControl.CCSimTech.IoInfo> resultList = new System.Collections.Generic.List<CrossControl.CCSimTech.IoInfo>();
-            foreach (CrossControl.CCSimTech.IoInfo var in ioInfoList)
+            foreach (CrossControl.CCSimTech.IoInfo ioPort in ioInfoList)
             {
                 // A port is written when it is listed in ioPortSel or its name contains nameId.
                 // The else branch keeps it from being added twice.
-                if (ioPortSel.Contains(var.name))
+                if (ioPortSel.Contains(ioPort.name))
                 {
-                    resultList.Add(var);
+                    resultList.Add(ioPort);
                 }
-                else if (var.name.Contains(nameId))
+                else if (ioPort.name.Contains(nameId))
                 {
-                    resultList.Add(var);
+                    resultList.Add(ioPort);
                 }
             }
             
