@@ -79,7 +79,7 @@ namespace AlveZo
         {
             try
             {
-                SecurityIdentifier everyone = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);
+                SecurityIdentifier builtinUsers = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);
 
                 // Rights are only set on folders created here; existing folders keep their current
                 // access rules.
@@ -90,10 +90,10 @@ namespace AlveZo
 
                     // With no inheritance flags this rule covers the company folder alone, and it
                     // is added whenever that folder is created here, whatever allUsers is.
-                    var accessRule = new FileSystemAccessRule(everyone, FileSystemRights.Modify, AccessControlType.Allow);
+                    var accessRule = new FileSystemAccessRule(builtinUsers, FileSystemRights.Modify, AccessControlType.Allow);
 
-                    bool b;
-                    security.ModifyAccessRule(AccessControlModification.Add, accessRule, out b);
+                    bool modified;
+                    security.ModifyAccessRule(AccessControlModification.Add, accessRule, out modified);
                     info.SetAccessControl(security);
                 }
 
@@ -107,11 +107,11 @@ namespace AlveZo
 
                         // InheritOnly with both inherit flags gives built-in Users Modify on files
                         // and subfolders created later, not on this folder itself.
-                        var accessRule = new FileSystemAccessRule(everyone, FileSystemRights.Modify, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
+                        var accessRule = new FileSystemAccessRule(builtinUsers, FileSystemRights.Modify, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
                                                                   PropagationFlags.InheritOnly, AccessControlType.Allow);
 
-                        bool b;
-                        security.ModifyAccessRule(AccessControlModification.Add, accessRule, out b);
+                        bool modified;
+                        security.ModifyAccessRule(AccessControlModification.Add, accessRule, out modified);
                         info.SetAccessControl(security);
                     }
                 }
@@ -193,8 +193,6 @@ namespace AlveZo
             // With no values, nothing is written and any earlier file stays as it was.
             if (_settings.Count == 0 || string.IsNullOrEmpty(_settingsFile))
                 return false;
-
-            XmlDocument xml = new XmlDocument();
 
             XmlWriterSettings settings = new XmlWriterSettings();
             settings.Indent = true;
