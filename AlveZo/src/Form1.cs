@@ -26,7 +26,7 @@ namespace AlveZo
 		public Form1()
 		{
 			InitializeComponent();
-			decimal value = (decimal)m_licensing.FloatingLicenseCheckOutDuration;
+			decimal value = m_licensing.FloatingLicenseCheckOutDuration;
 			// NumericUpDown.Value throws if set outside Minimum..Maximum (1..30 here), so the
 			// stored duration is clamped first; a stored 45 shows as 30 and 0 shows as 1.
 			value = value < numericUpDownFloatingDuration.Minimum ? numericUpDownFloatingDuration.Minimum :
@@ -126,7 +126,7 @@ namespace AlveZo
 		    string curLicenseDesc = "No License file found.";
 			if (m_licensing.LoadLicenseFile())
 			{	
-                curLicenseDesc = VerfiyLicense();
+                curLicenseDesc = VerifyLicense();
                 writeLog(curLicenseDesc);
 			}
             else
@@ -138,7 +138,7 @@ namespace AlveZo
 
         private void RefreshCurrentLicenseInfo(string licFile) {
             if (m_licensing.LoadLicenseFile(licFile)) {
-                writeLog(VerfiyLicense());
+                writeLog(VerifyLicense());
             } else { 
                 writeLog("No License file found.");
             }
@@ -218,7 +218,7 @@ namespace AlveZo
 		/// isValid is called only for its effect on LicenseState. A valid file that IsLicenseACopy
 		/// reports as a copy is shown as not valid.
 		/// </summary>
-		private string VerfiyLicense() {
+		private string VerifyLicense() {
             //do the verification, this get the "valid" result
             m_licensing.isValid();
 
@@ -231,8 +231,7 @@ namespace AlveZo
 
 			
 			// translate state
-			string curLicenseDesc = "";
-            curLicenseDesc = "File " + m_licensing.LicenseFileName + Environment.NewLine;
+            string curLicenseDesc = "File " + m_licensing.LicenseFileName + Environment.NewLine;
 			switch (licenseState)
 			{
 			    case cAlveZoSigXML.ValidationResult.LicValid:
@@ -554,7 +553,7 @@ namespace AlveZo
                 bool getLicenseOutcome = m_licensing.GetLicense(duration + (tomorrow ? 1 : 0), System.Security.Principal.WindowsIdentity.GetCurrent().Name, "Company1", comboBoxFloatingType.Text);
                 if(getLicenseOutcome)
                 {
-                    label_LicenseState.Text = VerfiyLicense();
+                    label_LicenseState.Text = VerifyLicense();
                     UpdateValidityStatus();
                     RefreshCurrentLicenseInfo();
                 }
@@ -571,13 +570,13 @@ namespace AlveZo
                 {
                     string LS = GetLicServIP();
 
-                    string reslut = m_licensing.CheckInLicense(System.Security.Principal.WindowsIdentity.GetCurrent().Name, GetServerURI(LS), m_licensing);
-                    if (reslut != null)
+                    string result = m_licensing.CheckInLicense(System.Security.Principal.WindowsIdentity.GetCurrent().Name, GetServerURI(LS), m_licensing);
+                    if (result != null)
                     {
 						// Only the "Incompatible request received" reply asks before checking in;
 						// any other non-null reply checks in directly. A null reply means no
 						// response, and the user is asked.
-						if (reslut.Equals("Incompatible request received") &&
+						if (result.Equals("Incompatible request received") &&
 							MessageBox.Show("Unable to check in license, incompatible request sent to server. Do you want to check in your license anyway?",
 							                "Check in failed", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
 							return;
@@ -638,7 +637,7 @@ namespace AlveZo
             if (m_licensing.HasExpired())
             {
                 UpdateValidityStatus();
-                writeLog(VerfiyLicense());
+                writeLog(VerifyLicense());
             }
 
             // Index 3 is the floating license tab; its status is refreshed every timer tick (5000
