@@ -26,8 +26,8 @@ namespace Tests
         [Fact]
         public void WrittenValuesAreReadBack()
         {
-            int speed = simIo.IoConnect("S1.Speed");
-            int bytes = simIo.IoConnectSpecSize("S1.Bytes", 2);
+            int speed = simIo.IoConnect("ReadWrite.Speed");
+            int bytes = simIo.IoConnectSpecSize("ReadWrite.Bytes", 2);
             simIo.IoWrite(speed, 258);
             simIo.IoWriteSpecSize(bytes, new List<byte> { 7, 9 }, 2);
 
@@ -38,7 +38,7 @@ namespace Tests
         [Fact]
         public void OverrideValueIsReadWhileEnabled()
         {
-            int gear = simIo.IoConnect("S2.Gear");
+            int gear = simIo.IoConnect("Override.Gear");
             simIo.IoWrite(gear, 3);
             Assert.False(simIo.IoOverrideIsEnabled(gear));
 
@@ -59,11 +59,11 @@ namespace Tests
         public void PortInformationDescribesTheConnectedPort()
         {
             int index = simIo.IoGetNumEntries();
-            simIo.IoConnectSpecSize("S3.Position", 8);
+            simIo.IoConnectSpecSize("Info.Position", 8);
 
             Assert.Equal(index + 1, simIo.IoGetNumEntries());
-            Assert.Equal("S3.Position", simIo.IoGetNameInfo(index));
-            Assert.Equal("S3.Position", simIo.IoGetNameInformation(index, simIo.IoGetNameLength(index)));
+            Assert.Equal("Info.Position", simIo.IoGetNameInfo(index));
+            Assert.Equal("Info.Position", simIo.IoGetNameInformation(index, simIo.IoGetNameLength(index)));
             Assert.Equal(8, simIo.IoGetSizeInfo(index));
             Assert.Equal(8, simIo.IoGetSizeInformation(index));
             Assert.True(simIo.IoGetInUseInfo(index));
@@ -73,7 +73,7 @@ namespace Tests
         [Fact]
         public void DisconnectAllLeavesNoPortInUse()
         {
-            simIo.IoConnect("S6.Out");
+            simIo.IoConnect("Disconnect.Out");
             simIo.IoDisconnectAll();
             for (int index = 0; index < simIo.IoGetNumEntries(); index++)
                 Assert.False(simIo.IoGetInUseInfo(index));
@@ -82,16 +82,16 @@ namespace Tests
         [Fact]
         public void SnapshotLogsWriteTheSelectedPortsOnce()
         {
-            foreach (string name in new[] { "S4.Speed", "S4.Gear", "S4.Temp" })
+            foreach (string name in new[] { "Snapshot.Speed", "Snapshot.Gear", "Snapshot.Temp" })
                 simIo.IoWrite(simIo.IoConnect(name), name.Length);
             string file = Path.GetTempFileName();
 
             // Sim.Flag, at index 0, is a 1-byte port.
-            simIo.IoLogIncl(file, "S4.Ge", new List<string> { "Sim.Flag", "S4.Gear", "S4.Temp" });
-            Assert.Equal(new[] { Line("Sim.Flag", 0), Line("S4.Gear", 7), Line("S4.Temp", 7) }, File.ReadAllLines(file));
+            simIo.IoLogIncl(file, "Snapshot.Ge", new List<string> { "Sim.Flag", "Snapshot.Gear", "Snapshot.Temp" });
+            Assert.Equal(new[] { Line("Sim.Flag", 0), Line("Snapshot.Gear", 13), Line("Snapshot.Temp", 13) }, File.ReadAllLines(file));
 
-            simIo.IoLogExcl(file, "S4.", new List<string> { "S4.Gear" });
-            Assert.Equal(new[] { Line("S4.Speed", 8), Line("S4.Temp", 7) }, File.ReadAllLines(file));
+            simIo.IoLogExcl(file, "Snapshot.", new List<string> { "Snapshot.Gear" });
+            Assert.Equal(new[] { Line("Snapshot.Speed", 14), Line("Snapshot.Temp", 13) }, File.ReadAllLines(file));
             simIo.IoLogExcl(file, "Sim.", new List<string>());
             Assert.Equal(new[] { Line("Sim.Flag", 0) }, File.ReadAllLines(file));
         }
@@ -99,13 +99,13 @@ namespace Tests
         [Fact]
         public void ChangeLogWritesTheStartValuesAndEachChangeOnce()
         {
-            int level = simIo.IoConnect("S5.Level");
-            simIo.IoConnect("S5.Pressure");
-            simIo.IoWriteSpecSize(simIo.IoConnectSpecSize("S5.Valve", 2), new List<byte> { 1, 1 }, 2);
+            int level = simIo.IoConnect("ChangeLog.Level");
+            simIo.IoConnect("ChangeLog.Pressure");
+            simIo.IoWriteSpecSize(simIo.IoConnectSpecSize("ChangeLog.Valve", 2), new List<byte> { 1, 1 }, 2);
             simIo.IoWrite(level, 1);
             string file = Path.GetTempFileName();
 
-            simIo.IoStartTimeLog(file, new List<string> { "S5.Level", "S5.Pressure", "S5.Valve" }, true);
+            simIo.IoStartTimeLog(file, new List<string> { "ChangeLog.Level", "ChangeLog.Pressure", "ChangeLog.Valve" }, true);
             Thread.Sleep(200);
             simIo.IoWrite(level, 2);
             Thread.Sleep(200);
@@ -114,10 +114,10 @@ namespace Tests
 
             string[] lines = File.ReadAllLines(file);
             Assert.Equal(4, lines.Length);
-            Assert.Equal(" Name: " + "S5.Level".PadRight(32) + "Value: 1         Time: 0 ms", lines[0]);
-            Assert.Equal(" Name: " + "S5.Pressure".PadRight(32) + "Value: 0         Time: 0 ms", lines[1]);
-            Assert.Equal(" Name: " + "S5.Valve".PadRight(32) + "Value: 257       Time: 0 ms", lines[2]);
-            Assert.StartsWith(" Name: " + "S5.Level".PadRight(32) + "Value: 2         Time: ", lines[3]);
+            Assert.Equal(" Name: " + "ChangeLog.Level".PadRight(32) + "Value: 1         Time: 0 ms", lines[0]);
+            Assert.Equal(" Name: " + "ChangeLog.Pressure".PadRight(32) + "Value: 0         Time: 0 ms", lines[1]);
+            Assert.Equal(" Name: " + "ChangeLog.Valve".PadRight(32) + "Value: 257       Time: 0 ms", lines[2]);
+            Assert.StartsWith(" Name: " + "ChangeLog.Level".PadRight(32) + "Value: 2         Time: ", lines[3]);
             Assert.NotEqual("0 ms", lines[3].Substring(lines[3].LastIndexOf("Time: ") + 6));
         }
     }
